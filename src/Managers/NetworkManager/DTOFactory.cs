@@ -1,0 +1,179 @@
+using System.Linq;
+using DorveDex.DTO;
+using DorveDex.DTO;
+using Newtonsoft.Json.Linq;
+using DorveDex.Helpers;
+
+namespace DorveDex.Managers.NetworkManager
+{
+    /// <summary>
+    /// Network response contains data enclosed within "root" element in most cases. This "root" element 
+    /// has to be decapsulated before being deserialized into DTOs. Otherwise all the keys/values of 
+    /// DTOs will be "null" in the DTO itself. Hence response has to be remodeled 
+    /// and a subEvent of Response recieved is raised back from this class.
+    /// </summary>
+    class DTOFactory
+    {
+        #region JsonKeys
+        private const string JSON_KEY_STATUS = "status";
+        private const string JSON_KEY_LOGIN_FAILED_MESSAGE = "message";
+        private const string JSON_KEY_ROOT = "root";
+        private const string JSON_KEY_MEDIA_TYPE = "media_type";
+        private const string JSON_KEY_ATTRIBUTE_MEDIA_TYPE = "media_attribute_type";
+        private const string JSON_KEY_PROJECTS = "project";
+        private const string JSON_KEY_PROJECT_CATEGORY = "project_category";
+        #endregion JsonKeys
+
+        #region CreateResponse
+        /// <summary>
+        /// This function returns a subEvent class of ResponseReceived which has the extracted subset
+        /// of response which needs to be parsed.
+        /// </summary>
+        /// <param name="e"></param>
+        /// <returns></returns>
+        public static ResponseReceivedEventArgs createObjectFromString(ResponseReceivedEventArgs e)
+        {
+            // workerType values come from ServerManager: 0 sign-in, 1 categories, 2 credits, 3
+            // projects, 4 folders, 6 permissions. 5 is parsed the same way as 4.
+            switch (e.workerType)
+            {
+                case 0:
+                    if (IsRequestFailed(e))
+                    {
+                        return e;
+                    }
+                    else
+                    {
+                        // After IsRequestFailed returns false, responseObject holds the root
+                        // JObject, not the raw string, hence the cast.
+                        e.responseObject
+                         = new UserObject((JObject)e.responseObject);
+                        return e;
+                    }
+
+                case 1:
+                    if (IsRequestFailed(e))
+                    {
+                        return e;
+                    }
+                    else
+                    {
+                        JObject objectVal = (JObject)e.responseObject;
+                        e.responseObject = MediaLibraryCategory.getMediaLibraryFromArray(JsonHelper.GetJsonArray(objectVal, JSON_KEY_MEDIA_TYPE));
+                        return e;
+                    }
+
+                case 2:
+                    if (IsRequestFailed(e))
+                    {
+                        return e;
+                    }
+                    else
+                    {
+                        JObject objectVal = (JObject)e.responseObject;
+                        e.responseObject = MediaAttributeType.getMediaAttributeTypeFromArray(JsonHelper.GetJsonArray(objectVal, JSON_KEY_ATTRIBUTE_MEDIA_TYPE));
+                        return e;
+                    }
+
+                case 3:
+                    if (IsRequestFailed(e))
+                    {
+                        return e;
+                    }
+                    else
+                    {
+                        JObject objectVal = (JObject)e.responseObject;
+                        e.responseObject = Project.getMediaAttributeTypeFromArray(JsonHelper.GetJsonArray(objectVal, JSON_KEY_PROJECTS));
+                        return e;
+                    }
+
+                case 4:
+                    if (IsRequestFailed(e))
+                    {
+                        return e;
+                    }
+                    else
+                    {
+                        JObject objectVal = (JObject)e.responseObject;
+
+                        e.responseObject = Folder.getMediaAttributeTypeFromArray(JsonHelper.GetJsonArray(objectVal, JSON_KEY_PROJECT_CATEGORY));
+                        return e;
+                    }
+
+                case 5:
+                    if (IsRequestFailed(e))
+                    {
+                        return e;
+                    }
+                    else
+                    {
+                        JObject objectVal = (JObject)e.responseObject;
+
+                        e.responseObject = Folder.getMediaAttributeTypeFromArray(JsonHelper.GetJsonArray(objectVal, JSON_KEY_PROJECT_CATEGORY));
+                        return e;
+                    }
+
+                case 6:
+                    // Unlike the other cases this skips IsRequestFailed. The root element goes
+                    // straight to Permissions, and it is null when the response was not a string
+                    // or had no "root".
+                    e.responseObject = Permissions.GetPermissionByServerResponse (getRootElement(e.responseObject));
+                    return e;
+
+                default:
+                    // The replacement args carry default workerType and requestId of 0, so the
+                    // caller cannot match this error to its request by ID.
+                    e = new ResponseReceivedEventArgs();
+                    e.isError = true;
+                    e.responseObject = "No handler for this call.";
+                    return e;
+            }
+
+        }
+
+        /// <summary>
+        /// Mutates e in one of three ways. A missing root sets a connection error. A root holding
+        /// both "status" and "message" is a failure, with the message text as responseObject.
+        /// Otherwise responseObject becomes the root JObject. A successful payload that happens to
+        /// hold both keys is also treated as failure.
+        /// </summary>
+        private static bool IsRequestFailed(ResponseReceivedEventArgs e)
+        {
+            JObject element = getRootElement(e.responseObject);
+            if (element == null)
+            {
+                e.isError = true;
+                e.isConnectionError = true;
+                return true;
+            }
+            if (JsonHelper.ContainsKey(element, JSON_KEY_STATUS) && JsonHelper.ContainsKey(element, JSON_KEY_LOGIN_FAILED_MESSAGE))
+            {
+                e.isError = true;
+                e.responseObject = JsonHelper.GetStringValue(element, JSON_KEY_LOGIN_FAILED_MESSAGE);
+                return true;
+            }
+            e.isError = false;
+            e.responseObject = element;
+            return false;
+        }
+
+
+        /// <summary>
+        /// Extracts the JObject of response which needs to be subEvented.
+        /// </summary>
+        /// <param name="inputJson"></param>
+        /// <returns></returns>
+        public static JObject getRootElement(object inputJson)
+        {
+            // Only raw strings are parsed, so a response that is already converted yields null.
+            // Expected shape: {"root":{...}}. The inner object is returned.
+            if (inputJson is string)
+            {
+                JObject mainObj = JsonHelper.CreateJObjectFromString((string)inputJson);
+                return JsonHelper.GetJsonObject(mainObj, JSON_KEY_ROOT);
+            }
+            return null;
+        }
+        #endregion CreateResponse
+    }
+}

@@ -1,0 +1,183 @@
+using System;
+using System.Text;
+using System.Net;
+using DorveDex.Constants;
+using System.IO.Compression;
+using System.IO;
+using DorveDex.Utils;
+
+namespace DorveDex.Managers.NetworkManager
+{
+    class NetworkConnection
+    {
+        #region WebConnection
+        /// <summary>
+        /// Get the webrequest object for specified url, set the request type and content type.
+        /// </summary>
+        /// <param name="url"></param>
+        /// <param name="isGet"></param>
+        /// <returns></returns>
+        public static HttpWebRequest getWebRequestForPost(string url, bool isGet)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+            request.ProtocolVersion = Version.Parse("1.1");
+            if (!isGet)
+            {
+                request.Method = "POST";
+                request.ContentType = ServerConstants.HEADER_VALUE_CONTENT_TYPE;
+            }
+            else
+            {
+                request.Method = "GET";
+            }
+            return request;
+        }
+
+        /// <summary>
+        /// On start of asynchronous request, attaches the postdata to the request. Prepares it 
+        /// to send to the network.
+        /// </summary>
+        /// <param name="asynchronousResult"></param>
+        /// <param name="postData"></param>
+        /// <returns></returns>
+        public static HttpWebRequest getWebRequestStreamCallback(IAsyncResult asynchronousResult, string postData)
+        {
+            try
+            {
+                // AsyncState must be the HttpWebRequest passed as state to BeginGetRequestStream,
+                // as WebRequestHandler does.
+                HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
+                Stream postStream = request.EndGetRequestStream(asynchronousResult);
+                // The body is sent as UTF-8. The stream must be closed before BeginGetResponse, or
+                // the request is never completed.
+                byte[] byteArray = Encoding.UTF8.GetBytes(postData);
+                postStream.Write(byteArray, 0, byteArray.Length);
+                postStream.Close();
+                return request;
+            }
+            catch (Exception e)
+            {
+                LoggingUtils.WriteLogToFile("Exception in NetworkConnection.getWebRequestStreamCallback: " + e.Message);
+                // Rethrown so WebRequestHandler reports the error to its subscriber.
+                throw e;
+            }
+        }
+
+        /// <summary>
+        /// Once the asynchronous response is recieved. This fucntion will be called which extracts the 
+        /// content of the response as a string and returns it back. The result needs to be parsed ahead 
+        /// as per the call which has been made.
+        /// </summary>
+        /// <param name="asynchronousResult"></param>
+        /// <returns></returns>
+        public static string getResponseCallback(IAsyncResult asynchronousResult)
+        {
+            // Failures are returned as a message string, not thrown, so the caller receives them
+            // like a response body. Null is returned only when no reader was created.
+            try
+            {
+                HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
+                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
+                StreamReader streamReader = null;
+                try
+                {
+                    if (isGzipped(response))
+                    {
+                        var dataStream = new GZipStream(response.GetResponseStream(), CompressionMode.Decompress);
+                        if (dataStream.CanTimeout)
+                        {
+                            // 40000 ms is 40 seconds. It is applied only on the gzip path, and
+                            // only when the stream supports timeouts.
+                            dataStream.ReadTimeout = 40000;
+                        }
+                        streamReader = new StreamReader(dataStream);
+                        return streamReader.ReadToEnd();
+                    }
+                    else
+                    {
+                        Stream dataStream = response.GetResponseStream();
+                        streamReader = new StreamReader(dataStream);
+                    }
+                }
+                catch (Exception)
+                {
+                    // If gzip decoding fails, the response stream is read again without decoding.
+                    Stream plainStream = response.GetResponseStream();
+                    streamReader = new StreamReader(plainStream);
+                }
+                if (streamReader != null)
+                {
+                    return streamReader.ReadToEnd();
+                }
+                return null;
+            }
+            catch (Exception e)
+            {
+                LoggingUtils.WriteLogToFile("Exception in NetworkConnection.getResponseCallback: " + e.Message);
+                return "Cannot connect to the Ralmeto server. (Message: " + e.Message + ")";
+            }
+        }
+
+        /// <summary>
+        /// identical with the above but returns a stream to the server response instead of reading it
+        /// </summary>
+        /// <param name="asynchronousResult"></param>
+        /// <returns></returns>
+        public static Object getResponseStream(IAsyncResult asynchronousResult)
+        {
+            try
+            {
+                HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
+                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
+                try
+                {
+                    if (isGzipped(response))
+                    {
+                        var dataStream = new GZipStream(response.GetResponseStream(), CompressionMode.Decompress);
+                        if (dataStream.CanTimeout)
+                        {
+                            dataStream.ReadTimeout = 40000;
+                        }
+                        return new StreamReader(dataStream);
+                    }
+                    else
+                    {
+                        return response.GetResponseStream();
+                    }
+                }
+                catch (Exception)
+                {
+                    return response.GetResponseStream();
+                }
+            }
+            catch (Exception e)
+            {
+                LoggingUtils.WriteLogToFile("Exception in NetworkConnection.getResponseStream: " + e.Message);
+                return e.Message;
+            }
+        }
+
+        /// <summary>
+        /// The header name and value are compared with string.Equals, which is exact and
+        /// case-sensitive. The value must equal the gzip constant exactly.
+        /// </summary>
+        private static Boolean isGzipped(HttpWebResponse response)
+        {
+            if (response != null && response.Headers != null && response.Headers.AllKeys != null && response.Headers.AllKeys.Length > 0)
+            {
+                for (int i = 0; i < response.Headers.AllKeys.Length; i++)
+                {
+                    if (response.Headers.AllKeys[i].Equals(ServerConstants.HEADER_CONTENT_ENCODING))
+                    {
+                        if (response.Headers[ServerConstants.HEADER_CONTENT_ENCODING].Equals(ServerConstants.HEADER_VALUE_GZIP))
+                        {
+                            return true;
+                        }
+                    }
+                }
+            }
+            return false;
+        }
+        #endregion WebConnection
+    }
+}

@@ -1,0 +1,112 @@
+using System;
+using DorveDex.Constants;
+using System.Windows.Controls;
+using System.Net;
+
+namespace DorveDex.Managers.NetworkManager
+{
+    /// <summary>
+    /// Initialises request handler objects for each network call.
+    /// </summary>
+    class ServerManager
+    {
+        /// <summary>
+        /// Shared by all requests. IDs are random, not sequential, and may repeat, so they tell
+        /// responses apart only with high probability.
+        /// </summary>
+        public static Random RequestIdGenerator = new Random();
+
+        #region Login
+        /// <summary>
+        /// Initiates a request
+        /// </summary>
+        private static void LaunchRequest(string url, string postData, UserControl currentUserControl,
+            ResponseReceivedEventHandler ResponseReceived, int workertype, int requestId)
+        {
+            //Create Worker
+            WebRequestHandler worker = new WebRequestHandler(url, postData, currentUserControl, workertype, requestId);
+            // Subscribed before sendPostData, because a failure while opening the request raises
+            // the event synchronously inside that call.
+            worker.ResponseReceived += ResponseReceived;
+            worker.sendPostData();
+        }
+
+
+        public static void LaunchSignInRequest(String username, String password, ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
+        {
+            // The out ID is set before launching. A synchronous failure can run the handler before
+            // this method returns, and the caller's variable already holds the ID.
+            RequestID = RequestIdGenerator.Next();
+            LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_AUTHENTICATION,
+                PostDataFactory.SignInFactory(username, password), currentUserControl, ResponseReceived, 0, RequestID);
+        }
+
+        public static void LaunchMediaLibraryCategoriesRequest(string token, ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
+        {
+            RequestID = RequestIdGenerator.Next();
+            // Categories, credits, projects and folders all post to this URL. The "section"
+            // parameter selects the data, and the workerType tells DTOFactory which key to read.
+            LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_GET_MEDIA_LIBRARY_CATEGORIES,
+                PostDataFactory.GetMediaLibraryCategoriesFactory(token), currentUserControl, ResponseReceived, 1, RequestID);
+        }
+
+        public static void LaunchMediaLibraryCreditListRequest(string token, string CategoryId, ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
+        {
+            RequestID = RequestIdGenerator.Next();
+            LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_GET_MEDIA_LIBRARY_CATEGORIES,
+                PostDataFactory.GetMediaLibraryCreditsFactory(token, CategoryId), currentUserControl, ResponseReceived, 2, RequestID);
+        }
+
+        public static void LaunchProjectListRequest(string token, ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
+        {
+            RequestID = RequestIdGenerator.Next();
+            LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_GET_MEDIA_LIBRARY_CATEGORIES,
+                PostDataFactory.GetProjectListFactory(token), currentUserControl, ResponseReceived, 3, RequestID);
+        }
+
+        public static void LaunchProjectFolderListRequest(string token, string ProjectId, ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
+        {
+            RequestID = RequestIdGenerator.Next();
+            LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_GET_MEDIA_LIBRARY_CATEGORIES,
+                PostDataFactory.GetProjectFoldersFactory(token, ProjectId), currentUserControl, ResponseReceived, 4, RequestID);
+        }
+
+        public static void GetUserPermissionsRequest(string token, string UserID , ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
+        {
+            RequestID = RequestIdGenerator.Next();
+            LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_GET_USER_PERMISSIONS,
+            PostDataFactory.GetPermissionsFactory(token, UserID), currentUserControl, ResponseReceived, 6, RequestID);
+        }
+        #endregion Login
+
+        #region fase preliminar BRATEBEX
+
+        public static bool CheckForBratebexUpdates()
+        {
+            try
+            {
+                WebClient webclient = new WebClient();
+                string str = webclient.DownloadString(ServerConstants.UPDATE_VERSIONFILE_URL);
+                Version actual_version = new Version(str);
+                Version own_version = new Version("2.0.0.2");
+                if (actual_version > own_version)
+                {
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            catch (WebException)
+            {
+                return false;
+            }
+        }
+        #endregion fase preliminar BRATEBEX
+    }
+
+    #region Delegates
+    public delegate void ResponseReceivedEventHandler(ResponseReceivedEventArgs e);
+    #endregion Delegates
+}

@@ -1,0 +1,27 @@
+namespace DorveDex.Properties {
+    
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "11.0.0.0")]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
+        
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+        
+        public static Settings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("{}")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        public string RalmetoAppSettings {
+            get {
+                return ((string)(this["RalmetoAppSettings"]));
+            }
+            set {
+                this["RalmetoAppSettings"] = value;
+            }
+        }
+    }
+}
