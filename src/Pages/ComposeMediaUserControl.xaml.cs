@@ -1,6 +1,5 @@
 using DorveDex.Pages.UserControls;
 using DorveDex.Helpers;
-using DorveDex.Managers.Base;
 using DorveDex.Managers.DataManager;
 using System;
 using System.Windows;

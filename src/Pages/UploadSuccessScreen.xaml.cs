@@ -6,14 +6,11 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using DorveDex.DTO;
-using DorveDex.Routing;
 using DorveDex.Utils;
 using System.Diagnostics;
 using System.Windows.Threading;
 using DorveDex.Managers.DataManager;
 using DorveDex.Constants;
-using DorveDex.Routing;
-using DorveDex.Entities;
 
 
 namespace DorveDex.Pages
@@ -92,6 +89,8 @@ namespace DorveDex.Pages
 
         private void BackToHomeButton_Click_1(object sender, RoutedEventArgs e)
         {
+            // Back on the tab the upload came from: Projects when a folder was set.
+            this.Content = new ComposeMediaUserControl(!double.IsNaN(this.folderID), false);
         }
 
         private void RalmetoAccountButton_Click_1(object sender, RoutedEventArgs e)

@@ -64,6 +64,72 @@ namespace DorveDex.Managers.NetworkManager
         }
 
         /// <summary>
+        /// A POST whose body is one multipart/form-data part named "file". The body is streamed
+        /// rather than buffered, so its length is set up front.
+        /// </summary>
+        public static HttpWebRequest getWebRequestForUpload(string url, string filePath, string boundary)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+            request.ProtocolVersion = Version.Parse("1.1");
+            request.Method = "POST";
+            request.ContentType = "multipart/form-data; boundary=" + boundary;
+            request.AllowWriteStreamBuffering = false;
+            request.ContentLength = getMultipartHeader(filePath, boundary).Length + new FileInfo(filePath).Length
+                + getMultipartFooter(boundary).Length;
+            return request;
+        }
+
+        /// <summary>
+        /// Writes the multipart body: the part header, the file in blocks (reporting the bytes
+        /// sent after each), then the closing boundary.
+        /// </summary>
+        public static HttpWebRequest getUploadStreamCallback(IAsyncResult asynchronousResult, string filePath, string boundary,
+            UploadProgressEventHandler uploadProgress)
+        {
+            try
+            {
+                HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
+                using (Stream postStream = request.EndGetRequestStream(asynchronousResult))
+                using (FileStream fileStream = File.OpenRead(filePath))
+                {
+                    byte[] header = getMultipartHeader(filePath, boundary);
+                    postStream.Write(header, 0, header.Length);
+                    byte[] buffer = new byte[81920];
+                    long bytesSent = 0;
+                    int read;
+                    while ((read = fileStream.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        postStream.Write(buffer, 0, read);
+                        bytesSent += read;
+                        if (uploadProgress != null)
+                        {
+                            uploadProgress(bytesSent, fileStream.Length);
+                        }
+                    }
+                    byte[] footer = getMultipartFooter(boundary);
+                    postStream.Write(footer, 0, footer.Length);
+                }
+                return request;
+            }
+            catch (Exception e)
+            {
+                LoggingUtils.WriteLogToFile("Exception in NetworkConnection.getUploadStreamCallback: " + e.Message);
+                throw;
+            }
+        }
+
+        private static byte[] getMultipartHeader(string filePath, string boundary)
+        {
+            return Encoding.UTF8.GetBytes("--" + boundary + "\r\nContent-Disposition: form-data; name=\"file\"; filename=\""
+                + Path.GetFileName(filePath) + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+        }
+
+        private static byte[] getMultipartFooter(string boundary)
+        {
+            return Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
+        }
+
+        /// <summary>
         /// Once the asynchronous response is recieved. This fucntion will be called which extracts the 
         /// content of the response as a string and returns it back. The result needs to be parsed ahead 
         /// as per the call which has been made.

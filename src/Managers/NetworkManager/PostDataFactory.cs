@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using DorveDex.DTO;
 
 namespace DorveDex.Managers.NetworkManager
 {
@@ -189,6 +190,36 @@ namespace DorveDex.Managers.NetworkManager
             if (!String.IsNullOrEmpty(description))
             {
                 postParameters.Add(PARAMETER_DESCRIPTION, description);
+            }
+
+            if (!String.IsNullOrEmpty(tags))
+            {
+                postParameters.Add(PARAMETER_TAGS, tags);
+            }
+
+            postParameters.Add(PARAMETER_OUTPUTFORMAT, VAUE_OUTPUTFORMAT);
+
+            return GetPostBodyAsString(postParameters);
+        }
+
+        /// <summary>
+        /// Fields of a media library upload: each credit goes as "credits_" + the attribute's id,
+        /// e.g. credits_3=Jane.
+        /// </summary>
+        internal static string UploadToMediaLibraryPostDataFactory(string token, string mediaTypeId,
+            List<MediaAttributeType> mediaAttributes, string tags)
+        {
+            Dictionary<string, string> postParameters = new Dictionary<string, string>();
+
+            postParameters.Add(PARAMETER_AUTH_TOKEN, token);
+            postParameters.Add(PARAMETER_MEDIA_TYPE_ID, mediaTypeId);
+
+            if (mediaAttributes != null)
+            {
+                foreach (MediaAttributeType attribute in mediaAttributes)
+                {
+                    postParameters[PARAMETER_CREDITS + attribute.Id] = attribute.AttributeValue;
+                }
             }
 
             if (!String.IsNullOrEmpty(tags))

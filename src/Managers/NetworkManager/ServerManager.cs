@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using DorveDex.Constants;
+using DorveDex.DTO;
 using System.Windows.Controls;
 using System.Net;
 
@@ -21,10 +23,11 @@ namespace DorveDex.Managers.NetworkManager
         /// Initiates a request
         /// </summary>
         private static void LaunchRequest(string url, string postData, UserControl currentUserControl,
-            ResponseReceivedEventHandler ResponseReceived, int workertype, int requestId)
+            ResponseReceivedEventHandler ResponseReceived, int workertype, int requestId,
+            string filePath = null, UploadProgressEventHandler UploadProgress = null)
         {
             //Create Worker
-            WebRequestHandler worker = new WebRequestHandler(url, postData, currentUserControl, workertype, requestId);
+            WebRequestHandler worker = new WebRequestHandler(url, postData, currentUserControl, workertype, requestId, filePath, UploadProgress);
             // Subscribed before sendPostData, because a failure while opening the request raises
             // the event synchronously inside that call.
             worker.ResponseReceived += ResponseReceived;
@@ -77,6 +80,28 @@ namespace DorveDex.Managers.NetworkManager
             LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_GET_USER_PERMISSIONS,
             PostDataFactory.GetPermissionsFactory(token, UserID), currentUserControl, ResponseReceived, 6, RequestID);
         }
+
+        /// <summary>
+        /// Sends the file into a project folder. The fields go as the query string and the file as
+        /// the multipart part "file"; tags are joined with commas.
+        /// </summary>
+        public static void LaunchUploadProjectFileRequest(string token, string filePath, double folderID, string description, List<string> tags,
+            UploadProgressEventHandler UploadProgress, ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
+        {
+            RequestID = RequestIdGenerator.Next();
+            LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_UPLOAD_PROJECT_FILES,
+                PostDataFactory.UploadFilePostDataFactory(token, filePath, folderID, description, tags == null ? null : String.Join(",", tags)),
+                currentUserControl, ResponseReceived, WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_UPLOAD_FILES, RequestID, filePath, UploadProgress);
+        }
+
+        public static void LaunchUploadToMediaLibraryRequest(string token, string filePath, string mediaTypeId, List<MediaAttributeType> mediaAttributes, List<string> tags,
+            UploadProgressEventHandler UploadProgress, ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
+        {
+            RequestID = RequestIdGenerator.Next();
+            LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_UPLOAD_TO_MEDIA_LIBRARY,
+                PostDataFactory.UploadToMediaLibraryPostDataFactory(token, mediaTypeId, mediaAttributes, tags == null ? null : String.Join(",", tags)),
+                currentUserControl, ResponseReceived, WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_UPLOAD_FILES, RequestID, filePath, UploadProgress);
+        }
         #endregion Login
 
         #region fase preliminar BRATEBEX
@@ -108,5 +133,6 @@ namespace DorveDex.Managers.NetworkManager
 
     #region Delegates
     public delegate void ResponseReceivedEventHandler(ResponseReceivedEventArgs e);
+    public delegate void UploadProgressEventHandler(long bytesSent, long totalBytes);
     #endregion Delegates
 }

@@ -29,6 +29,13 @@ namespace DorveDex.Managers.NetworkManager
         string postData = "";
         string url = "";
         UserControl currentUserControl;
+        /// <summary>
+        /// Set only for an upload: the file then goes as a multipart body and postData as the
+        /// query string.
+        /// </summary>
+        string filePath;
+        UploadProgressEventHandler uploadProgress;
+        string boundary = "----RalmetoBoundary" + DateTime.Now.Ticks.ToString("x");
         #endregion LocalVariables
 
         /// <summary>
@@ -39,8 +46,11 @@ namespace DorveDex.Managers.NetworkManager
         /// <param name="currentUserControl"></param>
         /// <param name="workerType"></param>
         /// <param name="requestId"></param>
-        public WebRequestHandler(string url, string postData, UserControl currentUserControl, int workerType, int requestId)
+        public WebRequestHandler(string url, string postData, UserControl currentUserControl, int workerType, int requestId,
+            string filePath = null, UploadProgressEventHandler uploadProgress = null)
         {
+            this.filePath = filePath;
+            this.uploadProgress = uploadProgress;
             this.postData = postData;
             this.url = url;
             this.currentUserControl = currentUserControl;
@@ -59,7 +69,8 @@ namespace DorveDex.Managers.NetworkManager
             {
                 // Always a POST. The request is passed as async state because NetworkConnection
                 // casts AsyncState back to HttpWebRequest.
-                HttpWebRequest request = NetworkConnection.getWebRequestForPost(url, false);
+                HttpWebRequest request = filePath == null ? NetworkConnection.getWebRequestForPost(url, false)
+                    : NetworkConnection.getWebRequestForUpload(url + "?" + postData, filePath, boundary);
                 request.BeginGetRequestStream(new AsyncCallback(GetRequestStreamCallback), request);
             }
             catch (Exception e)
@@ -84,7 +95,8 @@ namespace DorveDex.Managers.NetworkManager
         {
             try
             {
-                HttpWebRequest request = NetworkConnection.getWebRequestStreamCallback(asynchronousResult, postData);
+                HttpWebRequest request = filePath == null ? NetworkConnection.getWebRequestStreamCallback(asynchronousResult, postData)
+                    : NetworkConnection.getUploadStreamCallback(asynchronousResult, filePath, boundary, uploadProgress);
                 request.BeginGetResponse(new AsyncCallback(GetResponseCallback), request);
             }
             catch (Exception e)

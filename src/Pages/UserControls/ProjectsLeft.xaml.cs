@@ -1,5 +1,4 @@
 using DorveDex.Constants;
-using DorveDex.DataAccessLayer;
 using DorveDex.Helpers;
 using DorveDex.Managers.DataManager;
 using DorveDex.Managers.NetworkManager;
