@@ -1,6 +1,8 @@
 using DorveDex.Pages.UserControls;
 using DorveDex.Helpers;
 using DorveDex.Managers.DataManager;
+using DorveDex.Managers.NetworkManager;
+using DorveDex.Constants;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -54,7 +56,32 @@ namespace DorveDex.Pages
             ProjectsImageButton.IsEnabled = false;
 
 
-            UpdateScreenByPermission((int)DataManager.Instance.CurrentPermission);
+            if (DataManager.Instance.CurrentUser != null && DataManager.Instance.ShouldReloadPermission)
+            {
+                ServerManager.GetUserPermissionsRequest(DataManager.Instance.CurrentUser.ApiToken, DataManager.Instance.CurrentUser.UserId,
+                    FinishedDownloadingPermissions, this, out HttpRequestIdConstants.GetPermissionsFinishedId);
+            }
+            else
+            {
+                UpdateScreenByPermission((int)DataManager.Instance.CurrentPermission);
+            }
+        }
+
+        void FinishedDownloadingPermissions(ResponseReceivedEventArgs e)
+        {
+            if (HttpRequestIdConstants.GetPermissionsFinishedId == e.requestId)
+            {
+                if (!e.isError)
+                {
+                    DataManager.Instance.CurrentPermission = (int)e.responseObject;
+                    DataManager.Instance.ShouldReloadPermission = false;
+                    UpdateScreenByPermission((int)DataManager.Instance.CurrentPermission);
+                }
+                else
+                {
+                    DialogHelper.ShowMessageDialog(e.responseObject.ToString());
+                }
+            }
         }
 
         void UpdateScreenByPermission(int permission)

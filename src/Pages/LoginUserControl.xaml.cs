@@ -148,14 +148,20 @@ namespace DorveDex.Pages
                             }
 
                             // mainWindow is set only by the settings constructor, so only the
-                            // settings window hides itself after a successful save.
+                            // settings window hides itself after a successful save. The plain
+                            // login view that Log out leaves sits in the main window itself.
                             if (this.mainWindow != null)
                             {
+                                this.mainWindow.Content = new ComposeMediaUserControl(false, true);
                                 Window win = Window.GetWindow(this);
                                 if (win != null)
                                 {
                                     win.Hide();
                                 }
+                            }
+                            else
+                            {
+                                Window.GetWindow(this).Content = new ComposeMediaUserControl(false, true);
                             }
                         }
                     }
