@@ -153,7 +153,7 @@ namespace DorveDex.Tests
 
         private string TempFile(string name, string content)
         {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), name);
+            string path = Path.Combine(server.Uploads, "sources", name);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, content);
             return path;
