@@ -92,7 +92,6 @@ namespace DorveDex.Pages
             }
             FileToUpload file = files[fileIndex];
             currentFileFailed = false;
-            pendingUploads.Clear();
             FileCounterText.Text = "File " + (fileIndex + 1) + " of " + files.Count;
             FileNameText.Text = file.GetFileName();
 
