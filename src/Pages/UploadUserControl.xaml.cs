@@ -293,13 +293,10 @@ namespace DorveDex.Pages
             {
                 this.Content = new EncodeSuccessScreen(failedFiles, outputPath, doneCounter);
             }
-            else if (mediaTypeId != null)
-            {
-                this.Content = new UploadSuccessScreen(failedFiles, double.NaN, null, tags, mediaTypeId, mediaAttributes, doneCounter);
-            }
             else
             {
-                this.Content = new UploadSuccessScreen(failedFiles, folderID, description, tags, null, null, doneCounter);
+                // Fields of the other upload kind stay unset: NaN folder, null media type.
+                this.Content = new UploadSuccessScreen(failedFiles, folderID, description, tags, mediaTypeId, mediaAttributes, doneCounter);
             }
         }
 
