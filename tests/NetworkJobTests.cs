@@ -149,6 +149,14 @@ namespace DorveDex.Tests
                 Assert.False(e.isError);
                 Assert.Equal(level, e.responseObject);
             }
+
+            // A reply with an HTTP error status is an error for this request, not "no permission".
+            UserObject admin = SignIn("admin", "admin");
+            PointAt(server.Address + "/missing");
+            int id = 0;
+            var failed = Answer((handler, control) => ServerManager.GetUserPermissionsRequest(admin.ApiToken, admin.UserId, handler, control, out id));
+            Assert.True(failed.isError);
+            Assert.Equal(id, failed.requestId);
         }
 
         private string TempFile(string name, string content)
@@ -175,7 +183,7 @@ namespace DorveDex.Tests
             string path = TempFile("clip one.mov", "project file body");
             long reported = 0;
 
-            var e = Answer((handler, control) => ServerManager.LaunchUploadProjectFileRequest(token, path, 101, "First cut",
+            var e = Answer((handler, control) => ServerManager.LaunchUploadProjectFileRequest(token, path, 101, "Cuts & takes=2",
                 new List<string> { "summer", "beach" }, (sent, total) => reported = sent, handler, control, out _));
 
             Assert.False(e.isError, e.responseObject as string);
@@ -183,7 +191,7 @@ namespace DorveDex.Tests
             var (content, fields) = Stored("clip one.mov");
             Assert.Equal("project file body", content);
             Assert.Equal("101", (string)fields["folder_id"]);
-            Assert.Equal("First cut", (string)fields["description"]);
+            Assert.Equal("Cuts & takes=2", (string)fields["description"]);
             Assert.Equal("summer,beach", (string)fields["tags"]);
 
             var refused = Answer((handler, control) => ServerManager.LaunchUploadProjectFileRequest(token, path, 999, null, null,

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using DorveDex.Constants;
 using DorveDex.DTO;
@@ -37,11 +38,35 @@ namespace DorveDex.Tests
 
             IsolatedStorageUtils.EncryptAndSaveString("UserName62", "admin");
             Assert.Null(IsolatedStorageUtils.GetUserObject());
+
+            // A sign-in reply without a user id leaves UserId null, which is stored as a JSON null.
+            IsolatedStorageUtils.SaveUserObject(new UserObject { UserName = "admin", RalmetoUrl = "media.local", ApiToken = "t0k" });
+            Assert.Null(IsolatedStorageUtils.GetUserObject());
         }
     }
 
     public class RuleTests
     {
+        /// <summary>
+        /// Runs the action under a culture whose decimal separator is a comma and group separator a dot.
+        /// </summary>
+        private static void WithDecimalComma(Action action)
+        {
+            CultureInfo saved = CultureInfo.CurrentCulture;
+            var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            culture.NumberFormat.NumberDecimalSeparator = ",";
+            culture.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = culture;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
+            }
+        }
+
         [Fact]
         public void DTOFactory_ReplyWithoutRootIsConnectionError_UnknownWorkerIsError()
         {
@@ -92,6 +117,9 @@ namespace DorveDex.Tests
 
             new VideoDetail("{\"streams\":[{\"codec_type\":\"audio\"}],\"format\":{\"duration\":\"200\"}}", out isVideo);
             Assert.False(isVideo);
+
+            // ffprobe always writes a dot, whatever the system's culture.
+            WithDecimalComma(() => Assert.Equal(12.5, new VideoDetail("{\"streams\":[{\"codec_type\":\"video\",\"duration\":\"12.5\"}]}", out isVideo).VideoDuration));
         }
 
         [Fact]
@@ -113,6 +141,8 @@ namespace DorveDex.Tests
             Assert.Equal(62000, DateUtils.ConvertStringToMillisec("01:02"));
             Assert.Equal(7000, DateUtils.ConvertStringToMillisec("7"));
             Assert.Equal(-1, DateUtils.ConvertStringToMillisec("N/A"));
+            // ffmpeg's times always use a dot, whatever the system's culture.
+            WithDecimalComma(() => Assert.Equal(3723500, DateUtils.ConvertStringToMillisec("01:02:03.5")));
         }
 
         [Fact]

@@ -10,14 +10,13 @@ namespace DorveDex.DTO
         public VideoDetail VideoDetail { get; set; }
 
         /// <summary>
-        /// Substring match, not equality, so a path that is part of a longer listed path also
-        /// counts as present. A null FilePath in the list throws.
+        /// Exact match of the full path. A null FilePath in the list throws.
         /// </summary>
         public static bool ContainsFilePath(List<FileToUpload> filelist, string filePath)
         {
             for (int i = 0; i < filelist.Count; i++)
             {
-                if (filelist[i].FilePath.Contains(filePath))
+                if (filelist[i].FilePath.Equals(filePath))
                     return true;
             }
             return false;

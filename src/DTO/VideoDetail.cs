@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Newtonsoft.Json.Linq;
 using DorveDex.Constants;
 using DorveDex.Helpers;
@@ -113,7 +114,7 @@ namespace DorveDex.DTO
                         {
                             isVideoInContainer = true;
                             double tempDouble = 0;
-                            Double.TryParse(JsonHelper.GetStringValue(temp, JSON_DURATION, "0"), out tempDouble);
+                            Double.TryParse(JsonHelper.GetStringValue(temp, JSON_DURATION, "0"), NumberStyles.Float, CultureInfo.InvariantCulture, out tempDouble);
                             VideoDuration = tempDouble;
                             VideoWidth = JsonHelper.GetIntValue(temp, JSON_WIDTH);
                             VideoHeight = JsonHelper.GetIntValue(temp, JSON_HEIGHT);
@@ -130,7 +131,7 @@ namespace DorveDex.DTO
                 if (format != null && JsonHelper.ContainsKey(format, JSON_DURATION))
                 {
                     double tempDouble = 0;
-                    Double.TryParse(JsonHelper.GetStringValue(format, JSON_DURATION, "60"), out tempDouble);
+                    Double.TryParse(JsonHelper.GetStringValue(format, JSON_DURATION, "60"), NumberStyles.Float, CultureInfo.InvariantCulture, out tempDouble);
                     VideoDuration = tempDouble;
                 }
 

@@ -8,7 +8,8 @@ namespace DorveDex.Helpers
     {
         public const string STRING_NULL = "null";
         /// <summary>
-        /// True only when the key is present and its text is not "null". Any exception gives false.
+        /// True only when the key is present and its value is neither a JSON null nor the text
+        /// "null". Any exception gives false.
         /// </summary>
         public static bool ContainsKey(JObject jsonObject, String key)
         {
@@ -18,7 +19,7 @@ namespace DorveDex.Helpers
                 if (jsonObject != null && !string.IsNullOrEmpty(key) && jsonObject[key] != null)
                 {
                     var value = jsonObject[key];
-                    if (!value.ToString().Equals(STRING_NULL))
+                    if (value.Type != JTokenType.Null && !value.ToString().Equals(STRING_NULL))
                     {
                         contains = true;
                     }
@@ -89,9 +90,9 @@ namespace DorveDex.Helpers
         {
             try
             {
-                // Nested objects and arrays are returned as their JSON text. The literal text
-                // "null" is treated as missing.
-                if (jsonObject[key] != null)
+                // Nested objects and arrays are returned as their JSON text. A JSON null and the
+                // literal text "null" are treated as missing.
+                if (jsonObject[key] != null && jsonObject[key].Type != JTokenType.Null)
                 {
                     var value = jsonObject[key].ToString();
                     if (value != null && !value.Equals(STRING_NULL))

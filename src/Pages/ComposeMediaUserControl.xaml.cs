@@ -121,8 +121,7 @@ namespace DorveDex.Pages
             }
             catch (System.Exception) { }
 
-            // If the local form is incomplete this falls through to the project and library
-            // checks, so the message shown may be "No file selected!".
+            // If the local form is incomplete this falls through to the message "No file selected!".
             if (isLocal && LocalEncodePanel.isDataFilledCorrectly())
             {
                 this.Content = new UploadUserControl(LocalEncodePanel.FilePathsList, LocalEncodePanel.outputPath);
@@ -136,7 +135,7 @@ namespace DorveDex.Pages
                     ProjectsLeftPanel.GetDescription(),
                     ProjectsLeftPanel.GetTags());
             }
-            else if (!isProject && MediaLibraryLeftPanel.isDataFilledCorrectly() && MediaLibraryRightPanel.isDataFilledCorrectly())
+            else if (!isProject && !isLocal && MediaLibraryLeftPanel.isDataFilledCorrectly() && MediaLibraryRightPanel.isDataFilledCorrectly())
             {
                 this.Content = new UploadUserControl(MediaLibraryRightPanel.FilePathsList,
                     MediaLibraryLeftPanel.getSelectedCategoryId(),

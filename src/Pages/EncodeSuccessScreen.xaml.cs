@@ -38,9 +38,9 @@ namespace DorveDex.Pages
 
         private void UserControl_Loaded_1(object sender, RoutedEventArgs e)
         {
-            // Runs on every Loaded event, so the text is rebuilt, but failed names are appended
-            // again if the control is reloaded.
+            // Runs on every Loaded event, so the text and the failed names are rebuilt.
             UploadedFilesCounterText.Text = FileUploadCounter + " file(s) successfully encoded";
+            CorruptFilesContainer.Children.Clear();
 
             // If sht went rly wrong show that
             if(unUploadedFiles != null && unUploadedFiles.Count > 0)

@@ -112,6 +112,8 @@ namespace DorveDex.Pages
             catch (Exception ex)
             {
                 LoggingUtils.WriteLogToFile("LogInClick exception: " + ex.Message);
+                UnlockScreen();
+                DialogHelper.ShowMessageDialog(ex.Message);
             }
         }
 
@@ -294,6 +296,7 @@ namespace DorveDex.Pages
         private void PasswordField_KeyDown_1(object sender, KeyEventArgs e)
         {
             isEnter(() => {
+                HaveToStartAgain = true;
                 LogInClick();
             }, e);
         }

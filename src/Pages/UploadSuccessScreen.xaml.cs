@@ -53,6 +53,7 @@ namespace DorveDex.Pages
         {
             // The count comes from the caller; this screen does not compute it.
             this.UploadedFilesCounterText.Text = FileUploadCounter + " file(s) successfully uploaded";
+            this.CorruptFilesContainer.Children.Clear();
 
             this.UserNameTextBox.Text = DataManager.Instance.CurrentUser.UserName;
 

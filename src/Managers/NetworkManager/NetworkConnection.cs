@@ -138,8 +138,8 @@ namespace DorveDex.Managers.NetworkManager
         /// <returns></returns>
         public static string getResponseCallback(IAsyncResult asynchronousResult)
         {
-            // Failures are returned as a message string, not thrown, so the caller receives them
-            // like a response body. Null is returned only when no reader was created.
+            // Failures are rethrown so WebRequestHandler reports them as errors. Null is returned
+            // only when no reader was created.
             try
             {
                 HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
@@ -180,7 +180,7 @@ namespace DorveDex.Managers.NetworkManager
             catch (Exception e)
             {
                 LoggingUtils.WriteLogToFile("Exception in NetworkConnection.getResponseCallback: " + e.Message);
-                return "Cannot connect to the Ralmeto server. (Message: " + e.Message + ")";
+                throw;
             }
         }
 

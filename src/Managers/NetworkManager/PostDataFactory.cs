@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Text;
 using DorveDex.DTO;
 
@@ -79,9 +80,8 @@ namespace DorveDex.Managers.NetworkManager
                 StringBuilder postBody = new StringBuilder();
                 foreach (String key in postParameters.Keys)
                 {
-                    // Values are inserted verbatim with no URL encoding. A "&" or "=" inside a
-                    // value splits or alters the pair the server reads.
-                    postBody.Append(key + "=" + postParameters[key] + "&");
+                    // Values are URL-encoded, so a "&" or "=" inside a value stays in its pair.
+                    postBody.Append(key + "=" + WebUtility.UrlEncode(postParameters[key]) + "&");
                 }
                 // Drops the trailing "&". Example: {a:1, b:2} builds "a=1&b=2&", which becomes
                 // "a=1&b=2".

@@ -123,7 +123,7 @@ namespace DorveDex.Managers.NetworkManager
                     return false;
                 }
             }
-            catch (WebException)
+            catch (Exception)
             {
                 return false;
             }

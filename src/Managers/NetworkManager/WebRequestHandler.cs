@@ -118,10 +118,21 @@ namespace DorveDex.Managers.NetworkManager
         private void GetResponseCallback(IAsyncResult asynchronousResult)
         {
             //Extract data here from network stream and set in local variable
-            String responseReceived = NetworkConnection.getResponseCallback(asynchronousResult);
+            String responseReceived;
+            try
+            {
+                responseReceived = NetworkConnection.getResponseCallback(asynchronousResult);
+            }
+            catch (Exception e)
+            {
+                args.isConnectionError = true;
+                args.isError = true;
+                args.responseObject = "Cannot connect to the Ralmeto server. (Message: " + e.Message + ")";
+                OnResponseReceived(args);
+                return;
+            }
             // Null leaves responseObject unset, which OnResponseReceived turns into "Session
-            // Expired". Error text from getResponseCallback is not null and passes here as a
-            // non-error.
+            // Expired".
             if (responseReceived != null)
             {
                 args.isError = false;
@@ -139,10 +150,10 @@ namespace DorveDex.Managers.NetworkManager
             // With no subscriber nothing is dispatched and the response is dropped.
             if (ResponseReceived != null)
             {
-                // The replacement args lose workerType and requestId, which fall back to 0.
+                // This handler's own args keep workerType and requestId.
                 if (e == null || e.responseObject == null)
                 {
-                    e = new ResponseReceivedEventArgs();
+                    e = args;
                     e.isConnectionError = true;
                     e.isError = true;
                     e.responseObject = "Session Expired";

@@ -143,6 +143,7 @@ namespace DorveDex.Pages.UserControls
                 p.BeginErrorReadLine();
                 p.BeginOutputReadLine();
                 p.WaitForExit();
+                p.Dispose();
 
                 bool b = false;
 

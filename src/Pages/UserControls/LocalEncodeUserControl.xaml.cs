@@ -67,7 +67,10 @@ namespace DorveDex.Pages.UserControls
 
         private void Grid_Drop_1(object sender, DragEventArgs e)
         {
-            AddFilesByPathArray((string[])e.Data.GetData(DataFormats.FileDrop));
+            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            {
+                AddFilesByPathArray((string[])e.Data.GetData(DataFormats.FileDrop));
+            }
         }
 
         private void AddFilesByPathArray(string[] files)

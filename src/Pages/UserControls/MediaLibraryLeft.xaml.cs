@@ -41,6 +41,7 @@ namespace DorveDex.Pages.UserControls
             // The text is normalised before it becomes both the button label and the list entry,
             // because removal later looks the tag up by the button's content.
             TagTextBox.Text = StringUtils.ValidateString(TagTextBox.Text);
+            if (TagTextBox.Text.Length <= 0) return;
             AddButtonByName(TagTextBox.Text, TagsPanel);
             if (TagsList == null)
             {
@@ -139,6 +140,7 @@ namespace DorveDex.Pages.UserControls
                     }
                     else
                     {
+                        creditEditFields = null;
                         CreditsEditField.Children.Clear();
                         SelectCategoryLabel.Text = "No credits available for this category.";
                         SelectCategoryLabel.Visibility = Visibility.Visible;
@@ -146,6 +148,8 @@ namespace DorveDex.Pages.UserControls
                 }
                 else
                 {
+                    MediaLibraryAttributes = null;
+                    creditEditFields = null;
                     CreditsEditField.Children.Clear();
                     SelectCategoryLabel.Text = "No credits available for this category.";
                     SelectCategoryLabel.Visibility = Visibility.Visible;
@@ -190,6 +194,8 @@ namespace DorveDex.Pages.UserControls
                 }
                 else
                 {
+                    MediaLibraryAttributes = null;
+                    creditEditFields = null;
                     CreditsEditField.Children.Clear();
                     SelectCategoryLabel.Text = "Select a category to see available list of credits.";
                     SelectCategoryLabel.Visibility = Visibility.Visible;

@@ -59,6 +59,8 @@ namespace DorveDex.Pages.UserControls
             }
             set
             {
+                // Removes a finished animation, which would otherwise keep holding the width.
+                Center.BeginAnimation(WidthProperty, null);
                 if (value > 0 && value <= 100)
                 {
                     // 556 is the full bar width, using integer maths. Example: 50 gives 278, and
@@ -104,6 +106,7 @@ namespace DorveDex.Pages.UserControls
                 }
                 else
                 {
+                    Center.BeginAnimation(WidthProperty, null);
                     Center.Width = 0;
                     CurrentPercent = 0;
                 }

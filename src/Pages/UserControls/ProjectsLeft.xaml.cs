@@ -35,6 +35,7 @@ namespace DorveDex.Pages.UserControls
         private void AddTagClick()
         {
             TagTextBox.Text = StringUtils.ValidateString(TagTextBox.Text);
+            if (TagTextBox.Text.Length <= 0) return;
             AddButtonByName(TagTextBox.Text, TagsPanel);
             if (TagsList == null)
             {
