@@ -59,7 +59,7 @@ namespace DorveDex.Managers.NetworkManager
         {
             // Puts "&" before the pair, e.g. ("a","b") gives "&a=b". GetPostBodyAsString instead
             // puts it after each pair.
-            return ("&" + key + "=" + value);
+            return ("&" + key + "=" + WebUtility.UrlEncode(value));
         }
 
         /// <summary>
