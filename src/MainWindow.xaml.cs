@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Diagnostics;
 using DorveDex.Utils;
-using DorveDex.Utils;
 using DorveDex.Constants;
 using DorveDex.Managers.DataManager;
 using DorveDex.Pages;

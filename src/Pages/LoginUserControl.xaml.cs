@@ -4,7 +4,6 @@ using DorveDex.DTO;
 using DorveDex.Helpers;
 using DorveDex.Managers.DataManager;
 using DorveDex.Managers.NetworkManager;
-using DorveDex.Utils;
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;

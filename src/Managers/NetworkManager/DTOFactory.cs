@@ -1,6 +1,5 @@
 using System.Linq;
 using DorveDex.DTO;
-using DorveDex.DTO;
 using Newtonsoft.Json.Linq;
 using DorveDex.Helpers;
 

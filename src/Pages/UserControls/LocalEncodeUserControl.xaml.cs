@@ -12,8 +12,6 @@ using DorveDex.DTO;
 using System.Net.Http;
 using DorveDex.Constants;
 using DorveDex.Helpers;
-
-using DorveDex.Utils;
 using Newtonsoft.Json.Linq;
 
 namespace DorveDex.Pages.UserControls

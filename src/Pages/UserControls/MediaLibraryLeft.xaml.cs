@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using DorveDex.Constants;
-using DorveDex.DTO;
 using DorveDex.Helpers;
 using DorveDex.Managers.DataManager;
 using DorveDex.Managers.NetworkManager;
