@@ -102,7 +102,7 @@ namespace DorveDex.Pages
             else if (permission == DTO.Permissions.PERMISSION_NOPERMISSION)
             {
                 // The dialog appears each time the control loads with no permission.
-                DialogHelper.ShowMessageDialog("Sorry, you don't have permission to access this feature.");
+                DialogHelper.ShowMessageDialog(ErrorMessageConstants.NoPermissions);
             }
         }
 

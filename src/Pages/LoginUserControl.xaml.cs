@@ -105,7 +105,7 @@ namespace DorveDex.Pages
                 }
                 else
                 {
-                    DialogHelper.ShowMessageDialog("Please fill out all required fields.");
+                    DialogHelper.ShowMessageDialog(ErrorMessageConstants.FillUpTheFields);
                 }
             }
             catch (Exception ex)

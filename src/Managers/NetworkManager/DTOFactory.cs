@@ -1,4 +1,5 @@
 using System.Linq;
+using DorveDex.Constants;
 using DorveDex.DTO;
 using Newtonsoft.Json.Linq;
 using DorveDex.Helpers;
@@ -32,11 +33,10 @@ namespace DorveDex.Managers.NetworkManager
         /// <returns></returns>
         public static ResponseReceivedEventArgs createObjectFromString(ResponseReceivedEventArgs e)
         {
-            // workerType values come from ServerManager: 0 sign-in, 1 categories, 2 credits, 3
-            // projects, 4 folders, 6 permissions. 5 is parsed the same way as 4.
+            // An upload's reply is parsed the same way as a folder list.
             switch (e.workerType)
             {
-                case 0:
+                case WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_SIGNIN:
                     if (IsRequestFailed(e))
                     {
                         return e;
@@ -50,7 +50,7 @@ namespace DorveDex.Managers.NetworkManager
                         return e;
                     }
 
-                case 1:
+                case WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_MEDIA_LIBRARY_CATEGORIES:
                     if (IsRequestFailed(e))
                     {
                         return e;
@@ -62,7 +62,7 @@ namespace DorveDex.Managers.NetworkManager
                         return e;
                     }
 
-                case 2:
+                case WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_MEDIA_LIBRARY_CREDITS:
                     if (IsRequestFailed(e))
                     {
                         return e;
@@ -74,7 +74,7 @@ namespace DorveDex.Managers.NetworkManager
                         return e;
                     }
 
-                case 3:
+                case WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_PROJECT_LIST:
                     if (IsRequestFailed(e))
                     {
                         return e;
@@ -86,7 +86,7 @@ namespace DorveDex.Managers.NetworkManager
                         return e;
                     }
 
-                case 4:
+                case WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_FOLDER_LIST:
                     if (IsRequestFailed(e))
                     {
                         return e;
@@ -99,7 +99,7 @@ namespace DorveDex.Managers.NetworkManager
                         return e;
                     }
 
-                case 5:
+                case WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_UPLOAD_FILES:
                     if (IsRequestFailed(e))
                     {
                         return e;
@@ -112,7 +112,7 @@ namespace DorveDex.Managers.NetworkManager
                         return e;
                     }
 
-                case 6:
+                case WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_GET_PERMISSIONS:
                     // Unlike the other cases this skips IsRequestFailed. The root element goes
                     // straight to Permissions, and it is null when the response was not a string
                     // or had no "root".
@@ -124,7 +124,7 @@ namespace DorveDex.Managers.NetworkManager
                     // caller cannot match this error to its request by ID.
                     e = new ResponseReceivedEventArgs();
                     e.isError = true;
-                    e.responseObject = "No handler for this call.";
+                    e.responseObject = ErrorMessageConstants.InvalidResponseHandler;
                     return e;
             }
 

@@ -41,7 +41,7 @@ namespace DorveDex.Managers.NetworkManager
             // this method returns, and the caller's variable already holds the ID.
             RequestID = RequestIdGenerator.Next();
             LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_AUTHENTICATION,
-                PostDataFactory.SignInFactory(username, password), currentUserControl, ResponseReceived, 0, RequestID);
+                PostDataFactory.SignInFactory(username, password), currentUserControl, ResponseReceived, WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_SIGNIN, RequestID);
         }
 
         public static void LaunchMediaLibraryCategoriesRequest(string token, ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
@@ -50,35 +50,35 @@ namespace DorveDex.Managers.NetworkManager
             // Categories, credits, projects and folders all post to this URL. The "section"
             // parameter selects the data, and the workerType tells DTOFactory which key to read.
             LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_GET_MEDIA_LIBRARY_CATEGORIES,
-                PostDataFactory.GetMediaLibraryCategoriesFactory(token), currentUserControl, ResponseReceived, 1, RequestID);
+                PostDataFactory.GetMediaLibraryCategoriesFactory(token), currentUserControl, ResponseReceived, WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_MEDIA_LIBRARY_CATEGORIES, RequestID);
         }
 
         public static void LaunchMediaLibraryCreditListRequest(string token, string CategoryId, ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
         {
             RequestID = RequestIdGenerator.Next();
             LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_GET_MEDIA_LIBRARY_CATEGORIES,
-                PostDataFactory.GetMediaLibraryCreditsFactory(token, CategoryId), currentUserControl, ResponseReceived, 2, RequestID);
+                PostDataFactory.GetMediaLibraryCreditsFactory(token, CategoryId), currentUserControl, ResponseReceived, WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_MEDIA_LIBRARY_CREDITS, RequestID);
         }
 
         public static void LaunchProjectListRequest(string token, ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
         {
             RequestID = RequestIdGenerator.Next();
             LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_GET_MEDIA_LIBRARY_CATEGORIES,
-                PostDataFactory.GetProjectListFactory(token), currentUserControl, ResponseReceived, 3, RequestID);
+                PostDataFactory.GetProjectListFactory(token), currentUserControl, ResponseReceived, WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_PROJECT_LIST, RequestID);
         }
 
         public static void LaunchProjectFolderListRequest(string token, string ProjectId, ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
         {
             RequestID = RequestIdGenerator.Next();
             LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_GET_MEDIA_LIBRARY_CATEGORIES,
-                PostDataFactory.GetProjectFoldersFactory(token, ProjectId), currentUserControl, ResponseReceived, 4, RequestID);
+                PostDataFactory.GetProjectFoldersFactory(token, ProjectId), currentUserControl, ResponseReceived, WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_FOLDER_LIST, RequestID);
         }
 
         public static void GetUserPermissionsRequest(string token, string UserID , ResponseReceivedEventHandler ResponseReceived, UserControl currentUserControl, out int RequestID)
         {
             RequestID = RequestIdGenerator.Next();
             LaunchRequest(ServerConstants.BASE_RALMETO_URL + ServerConstants.URL_SERVICE_GET_USER_PERMISSIONS,
-            PostDataFactory.GetPermissionsFactory(token, UserID), currentUserControl, ResponseReceived, 6, RequestID);
+            PostDataFactory.GetPermissionsFactory(token, UserID), currentUserControl, ResponseReceived, WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_GET_PERMISSIONS, RequestID);
         }
 
         /// <summary>

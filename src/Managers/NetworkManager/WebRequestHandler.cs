@@ -156,7 +156,7 @@ namespace DorveDex.Managers.NetworkManager
                     e = args;
                     e.isConnectionError = true;
                     e.isError = true;
-                    e.responseObject = "Session Expired";
+                    e.responseObject = ErrorMessageConstants.SESSION_EXPIRED_MESSAGE;
                 }
                 else if (!e.isError)
                 {
