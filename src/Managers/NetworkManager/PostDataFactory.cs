@@ -17,7 +17,7 @@ namespace DorveDex.Managers.NetworkManager
         public const string PARAMETER_USERNAME = "connect_un";
         public const string PARAMETER_PASSWORD = "connect_pw";
         public const string PARAMETER_OUTPUTFORMAT = "output_format";
-        public const string VAUE_OUTPUTFORMAT = "json";
+        public const string VALUE_OUTPUTFORMAT = "json";
 
         private const string PARAMETER_SECTION = "section";
         private const string VALUE_MEDIA_TYPE = "media_type";
@@ -104,7 +104,7 @@ namespace DorveDex.Managers.NetworkManager
             {
                 {PARAMETER_USERNAME, username},
                 {PARAMETER_PASSWORD, password},
-                {PARAMETER_OUTPUTFORMAT, VAUE_OUTPUTFORMAT}
+                {PARAMETER_OUTPUTFORMAT, VALUE_OUTPUTFORMAT}
             };
 
             return GetPostBodyAsString(postParameters);
@@ -122,7 +122,7 @@ namespace DorveDex.Managers.NetworkManager
             {
                 {PARAMETER_SECTION, VALUE_MEDIA_TYPE},
                 {PARAMETER_AUTH_TOKEN, token},
-                {PARAMETER_OUTPUTFORMAT, VAUE_OUTPUTFORMAT}
+                {PARAMETER_OUTPUTFORMAT, VALUE_OUTPUTFORMAT}
             };
 
             return GetPostBodyAsString(postParameters);
@@ -134,7 +134,7 @@ namespace DorveDex.Managers.NetworkManager
             {
                 {PARAMETER_SECTION, VALUE_PROJECT_LIST},
                 {PARAMETER_AUTH_TOKEN, token},
-                {PARAMETER_OUTPUTFORMAT, VAUE_OUTPUTFORMAT}
+                {PARAMETER_OUTPUTFORMAT, VALUE_OUTPUTFORMAT}
             };
 
             return GetPostBodyAsString(postParameters);
@@ -152,7 +152,7 @@ namespace DorveDex.Managers.NetworkManager
                 {PARAMETER_WHERE, VALUE_WHERE + id},
                 {PARAMETER_ORDERBY, VALUE_ORDERBY},
                 {PARAMETER_AUTH_TOKEN, token},
-                {PARAMETER_OUTPUTFORMAT, VAUE_OUTPUTFORMAT}
+                {PARAMETER_OUTPUTFORMAT, VALUE_OUTPUTFORMAT}
             };
 
             return GetPostBodyAsString(postParameters);
@@ -169,7 +169,7 @@ namespace DorveDex.Managers.NetworkManager
                 {PARAMETER_WHERE, VALUE_SECTION_PROJECT_WHERE + id},
                 {PARAMETER_ORDERBY, VALUE_ORDERBY},
                 {PARAMETER_AUTH_TOKEN, token},
-                {PARAMETER_OUTPUTFORMAT, VAUE_OUTPUTFORMAT}
+                {PARAMETER_OUTPUTFORMAT, VALUE_OUTPUTFORMAT}
             };
 
             return GetPostBodyAsString(postParameters);
@@ -197,7 +197,7 @@ namespace DorveDex.Managers.NetworkManager
                 postParameters.Add(PARAMETER_TAGS, tags);
             }
 
-            postParameters.Add(PARAMETER_OUTPUTFORMAT, VAUE_OUTPUTFORMAT);
+            postParameters.Add(PARAMETER_OUTPUTFORMAT, VALUE_OUTPUTFORMAT);
 
             return GetPostBodyAsString(postParameters);
         }
@@ -227,7 +227,7 @@ namespace DorveDex.Managers.NetworkManager
                 postParameters.Add(PARAMETER_TAGS, tags);
             }
 
-            postParameters.Add(PARAMETER_OUTPUTFORMAT, VAUE_OUTPUTFORMAT);
+            postParameters.Add(PARAMETER_OUTPUTFORMAT, VALUE_OUTPUTFORMAT);
 
             return GetPostBodyAsString(postParameters);
         }
@@ -238,7 +238,7 @@ namespace DorveDex.Managers.NetworkManager
             {
                  {PARAMETER_USER_ID, userId},
                 {PARAMETER_AUTH_TOKEN, token},
-                {PARAMETER_OUTPUTFORMAT, VAUE_OUTPUTFORMAT}
+                {PARAMETER_OUTPUTFORMAT, VALUE_OUTPUTFORMAT}
             };
 
             return GetPostBodyAsString(postParameters);
