@@ -48,9 +48,9 @@ namespace DorveDex.DTO
         /// Only entries whose status is exactly "Active" are kept. A failure partway keeps the
         /// folders parsed so far.
         /// </summary>
-        public static List<Folder> getMediaAttributeTypeFromArray(JArray jsonArray)
+        public static List<Folder> getFoldersFromArray(JArray jsonArray)
         {
-            List<Folder> mediaAttributeTypes = new List<Folder>();
+            List<Folder> folders = new List<Folder>();
 
             try
             {
@@ -58,7 +58,7 @@ namespace DorveDex.DTO
                 {
                     JObject tempObject = JsonHelper.GetJsonObjectFromArray(jsonArray, i);
                     if (JsonHelper.GetStringValue(tempObject, "status") != null && JsonHelper.GetStringValue(tempObject, "status").Equals("Active"))
-                        mediaAttributeTypes.Add(new Folder(tempObject));
+                        folders.Add(new Folder(tempObject));
 
                 }
 
@@ -72,19 +72,19 @@ namespace DorveDex.DTO
             //Do some sorting to get the hierarchy right
             try
             {
-                if (mediaAttributeTypes != null && mediaAttributeTypes.Count > 1)
+                if (folders != null && folders.Count > 1)
                 {
                     List<Folder> tempSortedFolderList = new List<Folder>();
                     //First move all the parents
-                    for (int i = 0; i < mediaAttributeTypes.Count; i++)
+                    for (int i = 0; i < folders.Count; i++)
                     {
                         // Top-level folders go first at depth 0. The index steps back after
                         // RemoveAt so the next item is not skipped.
-                        if (double.IsNaN(mediaAttributeTypes[i].ParentId))
+                        if (double.IsNaN(folders[i].ParentId))
                         {
-                            mediaAttributeTypes[i].DepthIndex = 0;
-                            tempSortedFolderList.Add(mediaAttributeTypes[i]);
-                            mediaAttributeTypes.RemoveAt(i);
+                            folders[i].DepthIndex = 0;
+                            tempSortedFolderList.Add(folders[i]);
+                            folders.RemoveAt(i);
                             i--;
                         }
                     }
@@ -93,17 +93,17 @@ namespace DorveDex.DTO
                     // end up in reverse of their input order. A parent that is itself a pending
                     // child is placed on a later pass.
                     int safeIndex = 0;
-                    while (mediaAttributeTypes.Count > 0)
+                    while (folders.Count > 0)
                     {
                         for (int i = 0; i < tempSortedFolderList.Count; i++)
                         {
-                            for (int j = 0; j < mediaAttributeTypes.Count; j++)
+                            for (int j = 0; j < folders.Count; j++)
                             {
-                                if (tempSortedFolderList[i].Id == mediaAttributeTypes[j].ParentId)
+                                if (tempSortedFolderList[i].Id == folders[j].ParentId)
                                 {
-                                    mediaAttributeTypes[j].DepthIndex = tempSortedFolderList[i].DepthIndex + 1;
-                                    tempSortedFolderList.Insert(i + 1, mediaAttributeTypes[j]);
-                                    mediaAttributeTypes.RemoveAt(j);
+                                    folders[j].DepthIndex = tempSortedFolderList[i].DepthIndex + 1;
+                                    tempSortedFolderList.Insert(i + 1, folders[j]);
+                                    folders.RemoveAt(j);
                                     j--;
                                 }
                             }
@@ -116,11 +116,11 @@ namespace DorveDex.DTO
                         { break; }
                     }
                     //Check if there are any leftovers we should add them to the end
-                    if (mediaAttributeTypes.Count > 0)
+                    if (folders.Count > 0)
                     {
-                        for (int i = 0; i < mediaAttributeTypes.Count; i++)
+                        for (int i = 0; i < folders.Count; i++)
                         {
-                            tempSortedFolderList.Add(mediaAttributeTypes[i]);
+                            tempSortedFolderList.Add(folders[i]);
                         }
 
                     }
@@ -132,7 +132,7 @@ namespace DorveDex.DTO
 
 
             }
-            return mediaAttributeTypes;
+            return folders;
 
         }
 

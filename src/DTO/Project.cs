@@ -29,7 +29,7 @@ namespace DorveDex.DTO
         /// Keeps only projects whose status is exactly "Active". A parse failure returns the
         /// projects read so far.
         /// </summary>
-        public static List<Project> getMediaAttributeTypeFromArray(JArray jsonArray)
+        public static List<Project> getProjectsFromArray(JArray jsonArray)
         {
             List<Project> listOfProjects = new List<Project>();
 

@@ -82,7 +82,7 @@ namespace DorveDex.Managers.NetworkManager
                     else
                     {
                         JObject objectVal = (JObject)e.responseObject;
-                        e.responseObject = Project.getMediaAttributeTypeFromArray(JsonHelper.GetJsonArray(objectVal, JSON_KEY_PROJECTS));
+                        e.responseObject = Project.getProjectsFromArray(JsonHelper.GetJsonArray(objectVal, JSON_KEY_PROJECTS));
                         return e;
                     }
 
@@ -95,7 +95,7 @@ namespace DorveDex.Managers.NetworkManager
                     {
                         JObject objectVal = (JObject)e.responseObject;
 
-                        e.responseObject = Folder.getMediaAttributeTypeFromArray(JsonHelper.GetJsonArray(objectVal, JSON_KEY_PROJECT_CATEGORY));
+                        e.responseObject = Folder.getFoldersFromArray(JsonHelper.GetJsonArray(objectVal, JSON_KEY_PROJECT_CATEGORY));
                         return e;
                     }
 
@@ -108,7 +108,7 @@ namespace DorveDex.Managers.NetworkManager
                     {
                         JObject objectVal = (JObject)e.responseObject;
 
-                        e.responseObject = Folder.getMediaAttributeTypeFromArray(JsonHelper.GetJsonArray(objectVal, JSON_KEY_PROJECT_CATEGORY));
+                        e.responseObject = Folder.getFoldersFromArray(JsonHelper.GetJsonArray(objectVal, JSON_KEY_PROJECT_CATEGORY));
                         return e;
                     }
 
