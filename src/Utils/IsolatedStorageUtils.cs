@@ -12,14 +12,14 @@ namespace DorveDex.Utils
     class IsolatedStorageUtils
     {
         /// <summary>
-        /// Appended to every storage key; changing it leaves values saved under the old keys
+        /// Appended to each session key; changing it leaves values saved under the old keys
         /// unread, so saved sessions are lost.
         /// </summary>
-        private const string LOCAL_STORAGE_TRESHHOLD = "62";
-        private const string LOCAL_STORAGE_USERNAME_KEY = "UserName" + LOCAL_STORAGE_TRESHHOLD;
-        private const string LOCAL_STORAGE_SIMIANURL_KEY = "RalmetoUrl" + LOCAL_STORAGE_TRESHHOLD;
-        private const string LOCAL_STORAGE_APITOKEN_KEY = "ApiToken" + LOCAL_STORAGE_TRESHHOLD;
-        private const string LOCAL_STORAGE_USERID_KEY = "UserId" + LOCAL_STORAGE_TRESHHOLD;
+        private const string LOCAL_STORAGE_KEY_SUFFIX = "62";
+        private const string LOCAL_STORAGE_USERNAME_KEY = "UserName" + LOCAL_STORAGE_KEY_SUFFIX;
+        private const string LOCAL_STORAGE_RALMETOURL_KEY = "RalmetoUrl" + LOCAL_STORAGE_KEY_SUFFIX;
+        private const string LOCAL_STORAGE_APITOKEN_KEY = "ApiToken" + LOCAL_STORAGE_KEY_SUFFIX;
+        private const string LOCAL_STORAGE_USERID_KEY = "UserId" + LOCAL_STORAGE_KEY_SUFFIX;
         private const string SECURITY_KEY_CONFIG_KEY = "SecurityKey";
         private const string EMPTY_JSON_CONTENT = "{}";
 
@@ -128,7 +128,7 @@ namespace DorveDex.Utils
         public static void SaveUserObject(UserObject currentUser)
         {
             EncryptAndSaveString(LOCAL_STORAGE_USERNAME_KEY, currentUser.UserName);
-            EncryptAndSaveString(LOCAL_STORAGE_SIMIANURL_KEY, currentUser.RalmetoUrl);
+            EncryptAndSaveString(LOCAL_STORAGE_RALMETOURL_KEY, currentUser.RalmetoUrl);
             EncryptAndSaveString(LOCAL_STORAGE_APITOKEN_KEY, currentUser.ApiToken);
             EncryptAndSaveString(LOCAL_STORAGE_USERID_KEY, currentUser.UserId);
         }
@@ -139,7 +139,7 @@ namespace DorveDex.Utils
         public static UserObject GetUserObject()
         {
             String userName = DecryptAndLoadString(LOCAL_STORAGE_USERNAME_KEY, null);
-            String ralmetoUrl = DecryptAndLoadString(LOCAL_STORAGE_SIMIANURL_KEY, null);
+            String ralmetoUrl = DecryptAndLoadString(LOCAL_STORAGE_RALMETOURL_KEY, null);
             String apiToken = DecryptAndLoadString(LOCAL_STORAGE_APITOKEN_KEY, null);
             String userId = DecryptAndLoadString(LOCAL_STORAGE_USERID_KEY, null);
 
