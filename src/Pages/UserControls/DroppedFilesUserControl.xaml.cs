@@ -18,7 +18,7 @@ namespace DorveDex.Pages.UserControls
         /// The same instance LocalEncodeUserControl keeps in FilePathsList, so VideoDetail changes
         /// made here reach the job list.
         /// </summary>
-        public FileToUpload FullFileUrl { get; set; }
+        public FileToUpload FileToUpload { get; set; }
 
         public DroppedFilesUserControl()
         {
@@ -30,7 +30,7 @@ namespace DorveDex.Pages.UserControls
             // UpdateDTO waits for ffprobe to exit, so each new row blocks the calling thread.
             InitializeComponent();
             // save file path on DTO
-            this.FullFileUrl = UpdateDTO(FileName);
+            this.FileToUpload = UpdateDTO(FileName);
 
             // display file name only on UI
             String[] fileArray = FileName.Split('\\');
@@ -49,10 +49,10 @@ namespace DorveDex.Pages.UserControls
             DeleteButton.MouseUp += mbeh;
             DeleteButton.Tag = this;
 
-            if(FullFileUrl.IsVideo)
+            if(FileToUpload.IsVideo)
             {
                 // get display options
-                SelectFormatComboBox.ItemsSource = ffmpegConstants.GetDecodingOptionsByWH(FullFileUrl.VideoDetail.VideoWidth, FullFileUrl.VideoDetail.VideoHeight, !isMediaLibrary);
+                SelectFormatComboBox.ItemsSource = ffmpegConstants.GetDecodingOptionsByWH(FileToUpload.VideoDetail.VideoWidth, FileToUpload.VideoDetail.VideoHeight, !isMediaLibrary);
                 SelectFormatComboBox.SelectedIndex = 0;
                 // SelectedIndex was set before subscribing, so no event fired; the direct call
                 // records the preselected option. Its arguments are unused, so nulls are fine.
@@ -68,7 +68,7 @@ namespace DorveDex.Pages.UserControls
 
         private void DoNotEncodeCheckBox_Checked_1(object sender, SelectionChangedEventArgs e)
         {
-            if(FullFileUrl.IsVideo)
+            if(FileToUpload.IsVideo)
             {
                 // An option with a non-positive width or height, or no selection, means "Do Not
                 // Encode". DesiredWidth and DesiredHeight then keep earlier values.
@@ -77,13 +77,13 @@ namespace DorveDex.Pages.UserControls
                 if (selectedOption != null && selectedOption.Height > 0 && selectedOption.Width > 0)
                 {
                     // desired output resolution
-                    FullFileUrl.VideoDetail.DesiredHeight = selectedOption.Height;
-                    FullFileUrl.VideoDetail.DesiredWidth = selectedOption.Width;
-                    FullFileUrl.VideoDetail.DoNotEncode = false;
+                    FileToUpload.VideoDetail.DesiredHeight = selectedOption.Height;
+                    FileToUpload.VideoDetail.DesiredWidth = selectedOption.Width;
+                    FileToUpload.VideoDetail.DoNotEncode = false;
                 }
                 else // update object data with user's selection
                 {
-                    FullFileUrl.VideoDetail.DoNotEncode = true;
+                    FileToUpload.VideoDetail.DoNotEncode = true;
                 }
             }
         }
@@ -145,13 +145,13 @@ namespace DorveDex.Pages.UserControls
                 p.WaitForExit();
                 p.Dispose();
 
-                bool b = false;
+                bool isVideo = false;
 
-                // VideoDetail parses the combined output and reports through b whether it is a
-                // video.
-                file.VideoDetail = new VideoDetail(res, out b);
-                file.IsVideo = b;
-                LoggingUtils.WriteLogToFile("FilePath: " + FilePath + ",    Size: " + file.FileSize + ",     IsVideo: " + b);
+                // VideoDetail parses the combined output and reports through isVideo whether it is
+                // a video.
+                file.VideoDetail = new VideoDetail(res, out isVideo);
+                file.IsVideo = isVideo;
+                LoggingUtils.WriteLogToFile("FilePath: " + FilePath + ",    Size: " + file.FileSize + ",     IsVideo: " + isVideo);
                 LoggingUtils.WriteLogToFile("FFprobe response: " + res);
             }
 
@@ -162,17 +162,17 @@ namespace DorveDex.Pages.UserControls
         private void preserveOriginalCheckbox_Checked(object sender, RoutedEventArgs e)
         {
             // Guarded because VideoDetail is null for non-videos.
-            if (FullFileUrl.IsVideo)
+            if (FileToUpload.IsVideo)
             {
-                FullFileUrl.VideoDetail.PreserveOriginal = true;
+                FileToUpload.VideoDetail.PreserveOriginal = true;
             }
         }
 
         private void preserveOriginalCheckbox_Unchecked(object sender, RoutedEventArgs e)
         {
-            if (FullFileUrl.IsVideo)
+            if (FileToUpload.IsVideo)
             {
-                FullFileUrl.VideoDetail.PreserveOriginal = false;
+                FileToUpload.VideoDetail.PreserveOriginal = false;
             }
         }
     }

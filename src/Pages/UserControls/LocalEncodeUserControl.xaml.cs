@@ -121,16 +121,16 @@ namespace DorveDex.Pages.UserControls
                 // A row is built even for non-videos. Only videos go into both the list and the
                 // panel; the rest are dropped.
                 DroppedFilesUserControl newFile = new DroppedFilesUserControl(filepath, Image_MouseUp_1, isMediaLibrary, false);
-                if(newFile.FullFileUrl.IsVideo)
+                if(newFile.FileToUpload.IsVideo)
                 {
-                    FilePathsList.Add(newFile.FullFileUrl);
+                    FilePathsList.Add(newFile.FileToUpload);
                     FilesContainerStackPanel.Children.Add(newFile);
                 }
                 else
                 {
                     if (errormessage != null && errormessage.Length < 500)
                     {
-                        errormessage = errormessage + newFile.FullFileUrl.GetFileName() + ", ";
+                        errormessage = errormessage + newFile.FileToUpload.GetFileName() + ", ";
                     }
                 }
             }
@@ -162,7 +162,7 @@ namespace DorveDex.Pages.UserControls
             // Tag holds the row, so the panel child and the same FileToUpload instance added
             // earlier are removed together.
             FilesContainerStackPanel.Children.Remove(parent);
-            FilePathsList.Remove(parent.FullFileUrl);
+            FilePathsList.Remove(parent.FileToUpload);
 
             if(FilesContainerStackPanel.Children.Count > 0)
             {

@@ -112,24 +112,24 @@ namespace DorveDex.Pages.UserControls
                 return;
             }
             var droppedFile = new DroppedFilesUserControl(filepath, Image_MouseUp_1, isMediaLibrary, true);
-            // The media library accepts video, as judged by FullFileUrl.IsVideo, or the listed
+            // The media library accepts video, as judged by FileToUpload.IsVideo, or the listed
             // extensions. The EndsWith match is case-sensitive.
-            if (isMediaLibrary && (droppedFile.FullFileUrl.IsVideo || filepath.EndsWith(".jpg") || filepath.EndsWith(".gif") || filepath.EndsWith(".png") ||
+            if (isMediaLibrary && (droppedFile.FileToUpload.IsVideo || filepath.EndsWith(".jpg") || filepath.EndsWith(".gif") || filepath.EndsWith(".png") ||
                                    filepath.EndsWith(".mp3") ||filepath.EndsWith(".pdf")))
             {
-                 FilePathsList.Add(droppedFile.FullFileUrl);
+                 FilePathsList.Add(droppedFile.FileToUpload);
                  FilesContainerStackPanel.Children.Add(droppedFile);
             }
             else if (!isMediaLibrary)
             {
-                FilePathsList.Add(droppedFile.FullFileUrl);
+                FilePathsList.Add(droppedFile.FileToUpload);
                 FilesContainerStackPanel.Children.Add(droppedFile);
             }
             else
             {
                 if (errormessage!=null && errormessage.Length < 500)
                 {
-                    errormessage = errormessage + droppedFile.FullFileUrl.GetFileName()+", ";
+                    errormessage = errormessage + droppedFile.FileToUpload.GetFileName()+", ";
                 }
                 
             }
@@ -156,7 +156,7 @@ namespace DorveDex.Pages.UserControls
             FilesContainerStackPanel.Children.Remove(droppedFile);
             // The panel children and FilePathsList are kept in step, and both drive the
             // placeholder and isDataFilledCorrectly.
-            FilePathsList.Remove(droppedFile.FullFileUrl);
+            FilePathsList.Remove(droppedFile.FileToUpload);
             if (FilesContainerStackPanel.Children.Count > 0)
             {
                 FilesPlaceHolder.Visibility = Visibility.Hidden;
