@@ -168,7 +168,7 @@ namespace DorveDex.Pages
             LocalImageButton.Source = maskImage3;
 
             ProjectsGrid.Visibility = System.Windows.Visibility.Visible;
-            MediaLirbaryGrid.Visibility = System.Windows.Visibility.Hidden;
+            MediaLibraryGrid.Visibility = System.Windows.Visibility.Hidden;
             LocalEncodeGrid.Visibility = System.Windows.Visibility.Hidden;
 
         }
@@ -191,7 +191,7 @@ namespace DorveDex.Pages
             LocalImageButton.Source = maskImage3;
 
             ProjectsGrid.Visibility = System.Windows.Visibility.Hidden;
-            MediaLirbaryGrid.Visibility = System.Windows.Visibility.Visible;
+            MediaLibraryGrid.Visibility = System.Windows.Visibility.Visible;
             LocalEncodeGrid.Visibility = System.Windows.Visibility.Hidden;
         }
 
@@ -213,7 +213,7 @@ namespace DorveDex.Pages
             LocalImageButton.Source = maskImage3;
 
             ProjectsGrid.Visibility = System.Windows.Visibility.Hidden;
-            MediaLirbaryGrid.Visibility = System.Windows.Visibility.Hidden;
+            MediaLibraryGrid.Visibility = System.Windows.Visibility.Hidden;
             LocalEncodeGrid.Visibility = System.Windows.Visibility.Visible;
         }
 
