@@ -155,17 +155,9 @@ namespace DorveDex.Pages
             isLocal = false;
             // The underscored image names appear to be the inactive tab look, and the plain names
             // the active one.
-            var uri1 = new Uri("/Images/projects_tab_.png", UriKind.Relative);
-            var maskImage1 = new BitmapImage(uri1);
-            ProjectsImageButton.Source = maskImage1;
-
-            var uri2 = new Uri("/Images/media_library_tab_.png", UriKind.Relative);
-            var maskImage2 = new BitmapImage(uri2);
-            MediaLibraryImageButton.Source = maskImage2;
-
-            var uri3 = new Uri("/Images/tab_desktop_.png", UriKind.Relative);
-            var maskImage3 = new BitmapImage(uri3);
-            LocalImageButton.Source = maskImage3;
+            ProjectsImageButton.Source = new BitmapImage(new Uri("/Images/projects_tab_.png", UriKind.Relative));
+            MediaLibraryImageButton.Source = new BitmapImage(new Uri("/Images/media_library_tab_.png", UriKind.Relative));
+            LocalImageButton.Source = new BitmapImage(new Uri("/Images/tab_desktop_.png", UriKind.Relative));
 
             ProjectsGrid.Visibility = System.Windows.Visibility.Visible;
             MediaLibraryGrid.Visibility = System.Windows.Visibility.Hidden;
@@ -177,18 +169,9 @@ namespace DorveDex.Pages
         {
             isProject = false;
             isLocal = false;
-            var uri1 = new Uri("/Images/projects_tab.png", UriKind.Relative);
-            var maskImage1 = new BitmapImage(uri1);
-            ProjectsImageButton.Source = maskImage1;
-
-            var uri2 = new Uri("/Images/media_library_tab.png", UriKind.Relative);
-            var maskImage2 = new BitmapImage(uri2);
-            MediaLibraryImageButton.Source = maskImage2;
-
-
-            var uri3 = new Uri("/Images/tab_desktop_.png", UriKind.Relative);
-            var maskImage3 = new BitmapImage(uri3);
-            LocalImageButton.Source = maskImage3;
+            ProjectsImageButton.Source = new BitmapImage(new Uri("/Images/projects_tab.png", UriKind.Relative));
+            MediaLibraryImageButton.Source = new BitmapImage(new Uri("/Images/media_library_tab.png", UriKind.Relative));
+            LocalImageButton.Source = new BitmapImage(new Uri("/Images/tab_desktop_.png", UriKind.Relative));
 
             ProjectsGrid.Visibility = System.Windows.Visibility.Hidden;
             MediaLibraryGrid.Visibility = System.Windows.Visibility.Visible;
@@ -199,18 +182,9 @@ namespace DorveDex.Pages
         {
             isProject = false;
             isLocal = true;
-            var uri1 = new Uri("/Images/projects_tab.png", UriKind.Relative);
-            var maskImage1 = new BitmapImage(uri1);
-            ProjectsImageButton.Source = maskImage1;
-
-            var uri2 = new Uri("/Images/media_library_tab_.png", UriKind.Relative);
-            var maskImage2 = new BitmapImage(uri2);
-            MediaLibraryImageButton.Source = maskImage2;
-
-
-            var uri3 = new Uri("/Images/tab_desktop.png", UriKind.Relative);
-            var maskImage3 = new BitmapImage(uri3);
-            LocalImageButton.Source = maskImage3;
+            ProjectsImageButton.Source = new BitmapImage(new Uri("/Images/projects_tab.png", UriKind.Relative));
+            MediaLibraryImageButton.Source = new BitmapImage(new Uri("/Images/media_library_tab_.png", UriKind.Relative));
+            LocalImageButton.Source = new BitmapImage(new Uri("/Images/tab_desktop.png", UriKind.Relative));
 
             ProjectsGrid.Visibility = System.Windows.Visibility.Hidden;
             MediaLibraryGrid.Visibility = System.Windows.Visibility.Hidden;

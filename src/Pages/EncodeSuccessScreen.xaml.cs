@@ -60,7 +60,7 @@ namespace DorveDex.Pages
 
         private TextBlock CreateTBByName(String name)
         {
-            TextBlock tb = new TextBlock()
+            return new TextBlock()
             {
                 Text = name,
                 FontSize = 16,
@@ -69,7 +69,6 @@ namespace DorveDex.Pages
                 Margin = new Thickness(0, 4, 0, 0),
                 Foreground = ColorUtils.getColorFromRGB(0, 168, 235)
             };
-            return tb;
         }
 
         private void BackToHomeButton_Click_1(object sender, RoutedEventArgs e)

@@ -236,8 +236,7 @@ namespace DorveDex.Pages.UserControls
                     // A non-success status throws HttpRequestException, which the first catch
                     // logs.
                     response.EnsureSuccessStatusCode();
-                    var resp = await response.Content.ReadAsStringAsync();
-                    String result = resp;
+                    String result = await response.Content.ReadAsStringAsync();
                     LoggingUtils.WriteLogToFile("Got ad data: " + result);
 
                     JObject o = JObject.Parse(result);

@@ -75,8 +75,7 @@ namespace DorveDex.Pages.UserControls
                 var attr = System.IO.File.GetAttributes(file);
                 if ((attr & FileAttributes.Directory) == FileAttributes.Directory)
                 {
-                    var folder=new DirectoryInfo(file);
-                    WalkDirectory(folder);
+                    WalkDirectory(new DirectoryInfo(file));
                 }
 
                 else
@@ -151,8 +150,7 @@ namespace DorveDex.Pages.UserControls
 
         private void Image_MouseUp_1(object sender, MouseButtonEventArgs e)
         {
-            var child = (((Image)sender).Tag);
-            var droppedFile = (DroppedFilesUserControl)child;
+            var droppedFile = (DroppedFilesUserControl)((Image)sender).Tag;
             FilesContainerStackPanel.Children.Remove(droppedFile);
             // The panel children and FilePathsList are kept in step, and both drive the
             // placeholder and isDataFilledCorrectly.

@@ -148,8 +148,7 @@ namespace DorveDex.Pages.UserControls
         /// </summary>
         public double GetFolderId()
         {
-            var id = ((Folder)FoldersComboBox.SelectedItem).Id;
-            return id;
+            return ((Folder)FoldersComboBox.SelectedItem).Id;
         }
         public string GetDescription()
         {
