@@ -150,8 +150,8 @@ namespace DorveDex.Tests
         {
             var file = new FileToUpload { FilePath = "C:\\Videos\\summer.cut.mov" };
             Assert.Equal("summer.cut.mov", file.GetFileName());
-            Assert.Equal("summer.cut", file.GetFileNameWithoutExtention());
-            Assert.Equal("README", new FileToUpload { FilePath = "C:\\Docs\\README" }.GetFileNameWithoutExtention());
+            Assert.Equal("summer.cut", file.GetFileNameWithoutExtension());
+            Assert.Equal("README", new FileToUpload { FilePath = "C:\\Docs\\README" }.GetFileNameWithoutExtension());
         }
     }
 }

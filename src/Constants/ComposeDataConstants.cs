@@ -14,7 +14,7 @@ namespace DorveDex.Constants
         public const string UploadMediaFilesText = "Upload media files";
         public const string AddButtonText = "Add";
         public const string DrinkHint = "Drink";
-        public const string AddTagsTex = "Add Tags";
+        public const string AddTagsText = "Add Tags";
         public const string ClientHint = "Client";
         public const string BrandHint = "Brand";
         public const string DirectorHint = "Director";

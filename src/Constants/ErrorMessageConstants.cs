@@ -6,7 +6,7 @@ namespace DorveDex.Constants
         /// Texts shown to the user. InvalidServerResponse is also returned as a value, so callers
         /// may compare against it.
         /// </summary>
-        public const string InternetConnectionErrorOccuredMessage = "Error";
+        public const string InternetConnectionErrorOccurredMessage = "Error";
         public const string SESSION_EXPIRED_MESSAGE = "Session Expired";
         public const string InvalidResponseHandler = "No handler for this call.";
         public const string InvalidServerResponse = "Invalid server response, please try again later.";

@@ -36,7 +36,7 @@ namespace DorveDex.DTO
             }
         }
 
-        public string GetFileNameWithoutExtention()
+        public string GetFileNameWithoutExtension()
         {
             string name = GetFileName();
             try

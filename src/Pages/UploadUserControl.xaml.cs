@@ -122,7 +122,7 @@ namespace DorveDex.Pages
                 string folder = outputPath != null ? outputPath : Path.Combine(Path.GetTempPath(), "RalmetoTemp");
                 Directory.CreateDirectory(folder);
                 VideoDetail detail = file.VideoDetail;
-                detail.EncodedVideoPath = Path.Combine(folder, file.GetFileNameWithoutExtention() + ".mp4");
+                detail.EncodedVideoPath = Path.Combine(folder, file.GetFileNameWithoutExtension() + ".mp4");
 
                 ProcessStartInfo StartInfo = new ProcessStartInfo("FFMPEG\\ffmpeg.exe");
                 StartInfo.ErrorDialog = false;
