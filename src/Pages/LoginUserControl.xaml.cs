@@ -137,7 +137,7 @@ namespace DorveDex.Pages
                             DataManager.Instance.CurrentUser.RalmetoUrl = ServerConstants.BASE_HTTP_USER_URL;
                             DataManager.Instance.CurrentUser.UserName = UsernameEditField.Text;
 
-                            if (RememberMePictureBox.IsChecked == true)
+                            if (RememberMeCheckBox.IsChecked == true)
                             {
                                 // Remember me saves the user; unchecking it clears the stored data
                                 // on the next successful login.
@@ -245,11 +245,11 @@ namespace DorveDex.Pages
                 // The checkbox shows whether a user is stored, not what was chosen last time.
                 if (IsolatedStorageUtils.GetUserObject() != null)
                 {
-                    RememberMePictureBox.IsChecked = true;
+                    RememberMeCheckBox.IsChecked = true;
                 }
                 else
                 {
-                    RememberMePictureBox.IsChecked = false;
+                    RememberMeCheckBox.IsChecked = false;
                 }
             }
             catch (Exception ex)
