@@ -135,12 +135,12 @@ namespace DorveDex.Helpers
             return jsonArray;
         }
 
-        public static JObject GetJsonObjectFromArray(JArray jsonObject, int index)
+        public static JObject GetJsonObjectFromArray(JArray jsonArray, int index)
         {
             JObject outputJsonObject = null;
             try
             {
-                outputJsonObject = (JObject)jsonObject[index];
+                outputJsonObject = (JObject)jsonArray[index];
             }
             catch (Exception)
             {
@@ -149,12 +149,12 @@ namespace DorveDex.Helpers
             return outputJsonObject;
         }
 
-        public static JObject GetJsonObjectFromArray(JArray jsonObject, String key)
+        public static JObject GetJsonObjectFromArray(JArray jsonArray, String key)
         {
             JObject outputJsonObject = null;
             try
             {
-                outputJsonObject = (JObject)jsonObject[key];
+                outputJsonObject = (JObject)jsonArray[key];
             }
             catch (Exception)
             {
