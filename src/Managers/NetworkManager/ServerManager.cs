@@ -18,7 +18,7 @@ namespace DorveDex.Managers.NetworkManager
         /// </summary>
         public static Random RequestIdGenerator = new Random();
 
-        #region Login
+        #region Requests
         /// <summary>
         /// Initiates a request
         /// </summary>
@@ -102,9 +102,9 @@ namespace DorveDex.Managers.NetworkManager
                 PostDataFactory.UploadToMediaLibraryPostDataFactory(token, mediaTypeId, mediaAttributes, tags == null ? null : String.Join(",", tags)),
                 currentUserControl, ResponseReceived, WorkerConstants.EXTRA_SERVICE_HELPER_WORKER_TYPE_UPLOAD_FILES, RequestID, filePath, UploadProgress);
         }
-        #endregion Login
+        #endregion Requests
 
-        #region fase preliminar BRATEBEX
+        #region Updates
 
         public static bool CheckForBratebexUpdates()
         {
@@ -128,7 +128,7 @@ namespace DorveDex.Managers.NetworkManager
                 return false;
             }
         }
-        #endregion fase preliminar BRATEBEX
+        #endregion Updates
     }
 
     #region Delegates
