@@ -18,11 +18,11 @@ namespace DorveDex
         private static Mutex singleton = new Mutex(true, "Ralmeto RTVE Lite");
         public App()
         {
-            Utils.LoggingUtils.WriteLogToFile("Ralmeto started.");
+            LoggingUtils.WriteLogToFile("Ralmeto started.");
             // A zero timeout returns at once rather than waiting on the first copy.
             if(!singleton.WaitOne(TimeSpan.Zero, true))
             {
-                Utils.LoggingUtils.WriteLogToFile("Shutting down the second app instance.");
+                LoggingUtils.WriteLogToFile("Shutting down the second app instance.");
                 Application.Current.Shutdown();
             }
             else
@@ -40,7 +40,7 @@ namespace DorveDex
                 }
                 catch (Exception e)
                 {
-                    Utils.LoggingUtils.WriteLogToFile("Restoring the stored session failed: " + e.Message);
+                    LoggingUtils.WriteLogToFile("Restoring the stored session failed: " + e.Message);
                 }
                 if (ServerManager.CheckForBratebexUpdates() && MessageBox.Show("A new version of Ralmeto is available. Do you want to download it?", "Update", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {

@@ -16,7 +16,7 @@ namespace DorveDex.Managers.DataManager
         /// </summary>
         private static DataManager _instance = null;
 
-        public DorveDex.DTO.UserObject CurrentUser { get; set; }
+        public UserObject CurrentUser { get; set; }
         public DorveDex.MainWindow SettingsWindows { get; set; }
         public int ExitCounter { get; set; }
         public double CurrentPermission { get; set; }
