@@ -102,11 +102,19 @@ namespace DorveDex.Managers.NetworkManager
             catch (Exception e)
             {
                 LoggingUtils.WriteLogToFile("Exception in WebRequestHandler.GetRequestStreamCallback: " + e.Message);
-                args.isConnectionError = true;
-                args.isError = true;
-                args.responseObject = "Cannot connect to the Ralmeto server. (Message: " + e.Message + ")";
-                OnResponseReceived(args);
+                OnConnectionError(e);
             }
+        }
+
+        /// <summary>
+        /// Reports a request that could not reach the server, with the exception's message.
+        /// </summary>
+        private void OnConnectionError(Exception e)
+        {
+            args.isConnectionError = true;
+            args.isError = true;
+            args.responseObject = "Cannot connect to the Ralmeto server. (Message: " + e.Message + ")";
+            OnResponseReceived(args);
         }
 
         /// <summary>
@@ -125,10 +133,7 @@ namespace DorveDex.Managers.NetworkManager
             }
             catch (Exception e)
             {
-                args.isConnectionError = true;
-                args.isError = true;
-                args.responseObject = "Cannot connect to the Ralmeto server. (Message: " + e.Message + ")";
-                OnResponseReceived(args);
+                OnConnectionError(e);
                 return;
             }
             // Null leaves responseObject unset, which OnResponseReceived turns into "Session
